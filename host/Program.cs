@@ -1,5 +1,4 @@
-// Plays the Unity engine's part for the scripts in src/: builds the scene that they look up by name,
-// runs frames and feeds typed input. One process plays server and client.
+// Plays the engine's part for src/: builds the scene, runs frames and feeds typed input.
 using System;
 using System.IO;
 using System.Linq;
@@ -61,7 +60,7 @@ public static class Host
         return made;
     }
 
-    // The game scene; the first name is the local player, the others remote. Start runs on every object.
+    // The first name is the local player, the others remote.
     public static void Build(params string[] names)
     {
         GameObject.scene.Clear();
@@ -94,10 +93,10 @@ public static class Host
         GameObject raceObject = Make("RaceControl");
         race = raceObject.AddComponent<RaceControl>();
         race.InfoScreen = Make("InfoScreen", raceObject).AddComponent<Text>();
-        race.HoopActive = new Material { name = "HoopActive" };
-        race.HoopPassive = new Material { name = "HoopPassive" };
-        race.BallActive = new Material { name = "BallActive" };
-        race.BallPassive = new Material { name = "BallPassive" };
+        foreach (string material in new[] { "HoopActive", "HoopPassive", "BallActive", "BallPassive" })
+        {
+            typeof(RaceControl).GetField(material).SetValue(race, new Material { name = material });
+        }
         race.Checkpoints = new GameObject[3];
         for (int i = 0; i < race.Checkpoints.Length; i++)
         {
@@ -122,10 +121,12 @@ public static class Host
             control.Active = true;
             player.isLocalPlayer = control.isLocalPlayer = i == 0;
             droneObject.transform.position = lobby.GetStartPosition().position;
-            droneObject.transform.rotation = lobby.GetStartPosition().rotation;
             lobby.OnLobbyServerSceneLoadedForPlayer(lobbyPlayer.gameObject, droneObject);
             player.OnStartClient();
-            drone ??= control;
+            if (i == 0)
+            {
+                drone = control;
+            }
         }
         Each("Start");
     }
@@ -141,6 +142,8 @@ public static class Host
     public static void Frame()
     {
         Time.time += Time.deltaTime;
+        Rigidbody body = drone.GetComponent<Rigidbody>();
+        body.force = body.torque = default;
         foreach (var call in MonoBehaviour.invoked.FindAll(c => c.time <= Time.time))
         {
             MonoBehaviour.invoked.Remove(call);
@@ -151,7 +154,15 @@ public static class Host
         Input.keysDown.Clear();
     }
 
-    public static void Do(string line)
+    public static void Do(params string[] lines)
+    {
+        foreach (string line in lines)
+        {
+            Command(line);
+        }
+    }
+
+    static void Command(string line)
     {
         string[] word = line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Append("").ToArray();
         switch (word[0])

@@ -14,6 +14,7 @@ public class Object
 
 public class GameObject : Object
 {
+    const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
     public static List<GameObject> scene = new List<GameObject>();
     public List<Component> components = new List<Component>();
     public Transform transform;
@@ -34,7 +35,7 @@ public class GameObject : Object
     {
         T component = new T { gameObject = this };
         // As Unity's serializer does, a null field of a [Serializable] class gets a new instance.
-        foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        foreach (FieldInfo field in typeof(T).GetFields(Members))
         {
             if (field.FieldType.IsDefined(typeof(SerializableAttribute), false) && field.FieldType.GetConstructor(Type.EmptyTypes) != null && field.GetValue(component) == null)
             {
@@ -62,7 +63,7 @@ public class GameObject : Object
 
     public static void Call(object target, string methodName, object value = null)
     {
-        MethodInfo method = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        MethodInfo method = target.GetType().GetMethod(methodName, Members);
         method?.Invoke(target, method.GetParameters().Length == 0 ? null : new[] { value });
     }
 }
@@ -77,7 +78,7 @@ public class Component : Object
 
 public class MonoBehaviour : Component
 {
-    // Calls that Invoke puts off, run by the host's frames when Time.time reaches them.
+    // Put off by Invoke; the host's frames run them when due.
     public static List<(float time, MonoBehaviour target, string methodName)> invoked = new List<(float, MonoBehaviour, string)>();
 
     public void Invoke(string methodName, float time) => invoked.Add((Time.time + time, this, methodName));
@@ -89,24 +90,14 @@ public class Transform : Component
     public Vector3 localPosition;
     public Quaternion rotation = new Quaternion(0, 0, 0, 1);
 
-    public Vector3 position
-    {
-        get { return parent == null ? localPosition : parent.position + localPosition; }
-        set { localPosition = parent == null ? value : value - parent.position; }
-    }
-
-    public Vector3 localEulerAngles
-    {
-        set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
-    }
+    public Vector3 position { get => localPosition + (parent?.position ?? default); set => localPosition = value - (parent?.position ?? default); }
+    public Vector3 localEulerAngles { set => rotation = Quaternion.Euler(value.x, value.y, value.z); }
 }
 
 public class Rigidbody : Component
 {
     public bool useGravity = true;
-    public Vector3 force;
-    public Vector3 torque;
-
+    public Vector3 force, torque;
     public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
     public void AddRelativeForce(Vector3 relativeForce) => force += rotation * relativeForce;
@@ -129,7 +120,6 @@ public class Material : Object
 public class Camera : Component
 {
     public static Camera main;
-
     public Camera() => main = this;
 }
 
@@ -174,7 +164,6 @@ public record struct Quaternion(float x, float y, float z, float w)
         return new Vector3(r.x, r.y, r.z);
     }
 
-    public override string ToString() => $"({x:F3}, {y:F3}, {z:F3}, {w:F3})";
 }
 
 public enum KeyCode
@@ -204,6 +193,5 @@ public static class Debug
 public static class Application
 {
     public static event Action quitting;
-
     public static void Quit() => quitting?.Invoke();
 }

@@ -98,6 +98,7 @@ public class Player : NetworkBehaviour
     public void Die()
     {
         DisablePlayer();
+        Invoke("Respawn", respawnTime);
     }
 
     void Respawn()

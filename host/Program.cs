@@ -179,8 +179,8 @@ public static class Host
                     Frame();
                 }
                 break;
-            case "hit" when race.Checkpoints.Any(c => c.name == word[1]):
-                drone.gameObject.SendMessage("OnTriggerEnter", GameObject.Find(word[1]).GetComponent<Collider>());
+            case "hit" when race.Checkpoints.FirstOrDefault(c => c.name == word[1]) is GameObject checkpoint:
+                drone.gameObject.SendMessage("OnTriggerEnter", checkpoint.GetComponent<Collider>());
                 break;
             case "click" when typeof(UIHub).GetMethod(word[1]) != null:
                 ui.gameObject.SendMessage(word[1]);

@@ -163,7 +163,6 @@ public record struct Quaternion(float x, float y, float z, float w)
         Quaternion r = q * new Quaternion(v.x, v.y, v.z, 0) * new Quaternion(-q.x, -q.y, -q.z, q.w);
         return new Vector3(r.x, r.y, r.z);
     }
-
 }
 
 public enum KeyCode

@@ -82,19 +82,19 @@ public class DroneControl : NetworkBehaviour {
         {
             acc_lr_tilt += lr_tilt * acc_tilt_lr_mult * Time.deltaTime;
             acc_fr_tilt += fr_tilt * acc_tilt_fr_mult * Time.deltaTime;
-            if (acc_lr_tilt > 360)
+            if (acc_lr_tilt > 180)
             {
                 acc_lr_tilt -= 360;
             }
-            if (acc_lr_tilt < 0)
+            if (acc_lr_tilt < -180)
             {
                 acc_lr_tilt += 360;
             }
-            if (acc_fr_tilt > 360)
+            if (acc_fr_tilt > 180)
             {
                 acc_fr_tilt -= 360;
             }
-            if (acc_fr_tilt < 0)
+            if (acc_fr_tilt < -180)
             {
                 acc_fr_tilt += 360;
             }

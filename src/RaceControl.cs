@@ -100,11 +100,11 @@ public class RaceControl : NetworkBehaviour
             else
             {
                 CheckpointIndex = 0;
+                laps--;
                 if (laps > 0)
                 {
-                    laps--;
                     ChangeMaterial(Checkpoints[CheckpointIndex], HoopActive, BallActive);
-                    if (BestLap > LapTime)
+                    if (BestLap == 0 || BestLap > LapTime)
                     {
                         BestLap = LapTime;
                     }

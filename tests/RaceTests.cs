@@ -56,7 +56,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void HeadingAndAccumulatedTiltStayWithin0And360()
+    public void HeadingWrapsAndAccumulatedTiltStaysSigned()
     {
         Host.Build("Ann");
         Host.drone.accumulate_tilt = true;
@@ -65,7 +65,7 @@ public class RaceTests
 
         Host.Do("axis Turn -1", "axis Tilt_LR -1", "frames 2");
         Assert.Equal(358, Host.drone.rotation_angle, 3);
-        Assert.Equal(359.84f, Host.drone.acc_lr_tilt, 3);
+        Assert.Equal(-0.16f, Host.drone.acc_lr_tilt, 3);
     }
 
     [Fact]
@@ -84,7 +84,7 @@ public class RaceTests
         Host.Do("hit Checkpoint1", "hit Checkpoint2");
         Assert.Equal(2, Host.race.laps);
         Assert.Equal(0, Host.race.LapTime);
-        Assert.Equal(0, Host.race.BestLap);
+        Assert.Equal(0.2f, Host.race.BestLap, 3);
         Assert.Equal("HoopActive BallActive", Lights(0));
     }
 
@@ -101,7 +101,7 @@ public class RaceTests
     {
         Host.Build("Ann");
         Host.Do("frames 1");
-        for (int lap = 0; lap < 4; lap++)
+        for (int lap = 0; lap < 3; lap++)
         {
             Host.Do("hit Checkpoint0", "hit Checkpoint1", "hit Checkpoint2");
         }

@@ -50,7 +50,7 @@ public class DroneControl : NetworkBehaviour {
         {
             iRaceControl = GameObject.Find("RaceControl").GetComponent<RaceControl>();
             iRaceControl.iPlayer = GetComponent<Player>();
-            iRaceControl.iDoneControl = GetComponent<DroneControl>();
+            iRaceControl.iDroneControl = GetComponent<DroneControl>();
 
             iUIHub = GameObject.Find("UI").GetComponent<UIHub>();
             iUIHub.Drone = GetComponent<DroneControl>();

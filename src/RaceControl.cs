@@ -25,7 +25,7 @@ public class RaceControl : NetworkBehaviour
     public bool RaceEnd = false;
     public Player iPlayer;
     public UIHub iUIHub;
-    public DroneControl iDoneControl;
+    public DroneControl iDroneControl;
     public bool RaceWin = false;
 
     private void Start()
@@ -114,7 +114,7 @@ public class RaceControl : NetworkBehaviour
                 {
                     RaceWin = true;
                     Debug.Log("Win Race");
-                    iDoneControl.WinRace();
+                    iDroneControl.WinRace();
                     Debug.Log("Win Race sent to server");
 
 
